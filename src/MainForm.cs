@@ -558,14 +558,14 @@ namespace SelriRen
                 
                 if (launched)
                 {
-                    SetStatus("Minecraft запущен", 100);
+                    progress.Report(("Minecraft запущен", 100));
                     
                     // Сворачиваем лаунчер
                     this.WindowState = FormWindowState.Minimized;
                 }
                 else
                 {
-                    SetStatus("Ошибка при запуске Minecraft", 0);
+                    progress.Report(("Ошибка при запуске Minecraft", 0));
                 }
             }
             catch (Exception ex)

@@ -54,6 +54,8 @@ namespace CmlLib.Core
             {
                 throw new InvalidOperationException($"Version {versionId} is not installed");
             }
+            // Reads the version's file before building the process, as a launcher does, so the
+            // task completes asynchronously like the real one.
             using (var reader = File.OpenText(jsonPath))
             {
                 await reader.ReadToEndAsync();

@@ -1,15 +1,20 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
 namespace SelriRen.Tests
 {
-    public class MainFormTests : TempAppData
+    /// <summary>Opens the window once in a child program that uses it as a user does, and keeps what that printed.</summary>
+    public sealed class WindowRun : TempAppData
     {
-        [Fact]
-        public void SettingsButtonShowsAndHidesTheSettingsPanel()
+        public readonly string Output;
+
+        public WindowRun()
         {
             var start = new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SelriRen.Tests.exe"))
             {
@@ -19,27 +24,134 @@ namespace SelriRen.Tests
             start.EnvironmentVariables["XDG_CONFIG_HOME"] = AppData;
             using (var window = Process.Start(start))
             {
-                string output = window.StandardOutput.ReadToEnd();
-                window.WaitForExit();
-                Assert.Contains("panelSettings: shown, hidden", output);
+                // An unanswered message box would keep the child open for good.
+                if (!window.WaitForExit(120000)) window.Kill();
+                Output = window.StandardOutput.ReadToEnd();
             }
+        }
+    }
+
+    public class MainFormTests : IClassFixture<WindowRun>
+    {
+        private readonly string _output;
+
+        public MainFormTests(WindowRun run)
+        {
+            _output = run.Output;
+        }
+
+        [Fact]
+        public void SettingsButtonShowsAndHidesTheSettingsPanel()
+        {
+            Assert.Contains("panelSettings: shown, hidden", _output);
+        }
+
+        [Fact]
+        public void NicknameBoxClearsAndRestoresThePlaceholderAndKeepsTheTypedName()
+        {
+            Assert.Contains("txtMainUsername: focused '', left 'Player', typed 'Steve', OfflineUsername Steve", _output);
+        }
+
+        [Fact]
+        public void RamSliderShowsGigabytesAndSetsMaxMemory()
+        {
+            Assert.Contains("trackBarRAM: 5 GB, MaxMemory 5120", _output);
+        }
+
+        [Fact]
+        public void DeleteClientRemovesTheGameFolderOnlyWhenConfirmed()
+        {
+            Assert.Contains("btnDeleteClient: No keeps the folder, Yes removes it", _output);
+        }
+
+        [Fact]
+        public void BackgroundChangesToTheNextPictureAfterItsTimer()
+        {
+            Assert.Contains("pictureBoxBackground: bg1, then bg2", _output);
+        }
+
+        [Fact]
+        public void MinimizeButtonMinimizesTheWindow()
+        {
+            Assert.Contains("btnMinimize: Minimized", _output);
         }
 
         // The window loads its art from Application.StartupPath, the folder of the program that was
         // started (under the test host, the SDK's), so the test opens it in this program of its own.
+        // Keys go to the active window, which needs a window manager on the display.
         [STAThread]
         internal static void Main()
         {
             using (var form = new MainForm())
             {
                 form.Show();
-                var settingsButton = (System.Windows.Forms.Button)form.Controls.Find("btnSettings", true)[0];
-                Control panel = form.Controls.Find("panelSettings", true)[0];
-                settingsButton.PerformClick();
-                string first = panel.Visible ? "shown" : "hidden";
-                settingsButton.PerformClick();
-                Console.WriteLine($"panelSettings: {first}, {(panel.Visible ? "shown" : "hidden")}");
+                Control Find(string name) => form.Controls.Find(name, true)[0];
+                void Click(string name) => ((System.Windows.Forms.Button)Find(name)).PerformClick();
+                Control status = Find("lblStatus"), panel = Find("panelSettings"), nickname = Find("txtMainUsername"), slider = Find("trackBarRAM");
+                var picture = (PictureBox)Find("pictureBoxBackground");
+                Pump(() => status.Text == "Готово", 30000);
+                var settings = (LauncherSettings)typeof(MainForm).GetField("_settings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+
+                Click("btnSettings");
+                string shown = panel.Visible ? "shown" : "hidden";
+
+                nickname.Focus();
+                string focused = nickname.Text;
+                slider.Focus();
+                string left = nickname.Text;
+                nickname.Focus();
+                SendKeys.SendWait("Steve");
+                slider.Focus();
+                Console.WriteLine($"txtMainUsername: focused '{focused}', left '{left}', typed '{nickname.Text}', OfflineUsername {settings.OfflineUsername}");
+
+                SendKeys.SendWait("{RIGHT}");
+                Console.WriteLine($"trackBarRAM: {Find("lblRAMValue").Text}, MaxMemory {settings.MaxMemory}");
+
+                Directory.CreateDirectory(settings.MinecraftPath);
+                Answer("n");
+                Click("btnDeleteClient");
+                string afterNo = Directory.Exists(settings.MinecraftPath) ? "keeps" : "removes";
+                Answer("y", "{ENTER}");
+                Click("btnDeleteClient");
+                Console.WriteLine($"btnDeleteClient: No {afterNo} the folder, Yes {(Directory.Exists(settings.MinecraftPath) ? "keeps" : "removes")} it");
+
+                Click("btnSettings");
+                Console.WriteLine($"panelSettings: {shown}, {(panel.Visible ? "shown" : "hidden")}");
+
+                Color Corner(Image image) => ((Bitmap)image).GetPixel(0, 0);
+                var art = new[] { "bg1", "bg2", "bg3" }.ToDictionary(name => name, name => Corner(Image.FromFile(Path.Combine(Application.StartupPath, "Resources", name + ".jpg"))));
+                string Showing() => art.FirstOrDefault(pair => pair.Value == Corner(picture.Image)).Key ?? "a blend";
+                string first = Showing();
+                Pump(() => Showing() == "bg2", 30000);
+                Console.WriteLine($"pictureBoxBackground: {first}, then {Showing()}");
+
+                Click("btnMinimize");
+                Pump(() => form.WindowState == FormWindowState.Minimized, 5000);
+                Console.WriteLine($"btnMinimize: {form.WindowState}");
             }
+        }
+
+        private static void Pump(Func<bool> done, int milliseconds)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!done() && watch.ElapsedMilliseconds < milliseconds)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+        }
+
+        // Presses the keys one by one, from a timer started before the click, so they answer the message boxes it opens.
+        private static void Answer(params string[] keys)
+        {
+            var queue = new System.Collections.Generic.Queue<string>(keys);
+            var timer = new Timer { Interval = 300 };
+            timer.Tick += (sender, e) =>
+            {
+                SendKeys.Send(queue.Dequeue());
+                if (queue.Count == 0) timer.Dispose();
+            };
+            timer.Start();
         }
     }
 }

@@ -60,8 +60,8 @@ namespace SelriRen
             // Keeps the background picture behind the other controls in panelMain's z-order.
             pictureBoxBackground.SendToBack(); // Размещаем фоновое изображение позади всех элементов
             
-            // Устанавливаем начальное состояние кнопки запуска
-            btnLaunch.Tag = "ready";
+            // Устанавливаем начальное состояние кнопки запуска: она включается после загрузки настроек
+            btnLaunch.Tag = "loading";
             UpdateLaunchButton();
             
             // Добавляем обработчики событий для placeholder текста
@@ -315,9 +315,11 @@ namespace SelriRen
                         _currentBackground.Dispose();
                     }
                     
+                    Image blendedImage = pictureBoxBackground.Image;
                     _currentBackground = _nextBackground;
                     pictureBoxBackground.Image = _currentBackground;
                     _nextBackground = null;
+                    blendedImage?.Dispose();
                     
                     // Останавливаем таймер перехода и запускаем таймер смены фона
                     _fadeTimer.Stop();
@@ -346,6 +348,7 @@ namespace SelriRen
                             Rectangle destRect = new Rectangle(0, 0, mixedImage.Width, mixedImage.Height);
                             g.DrawImage(_nextBackground, destRect, 0, 0, _nextBackground.Width, _nextBackground.Height, 
                                        GraphicsUnit.Pixel, imgAttributes);
+                            imgAttributes.Dispose();
                         }
                         
                         // Заменяем текущее изображение без необходимости вызывать Invalidate каждый раз
@@ -488,7 +491,6 @@ namespace SelriRen
                 btnLaunch.Cursor = Cursors.Hand;
                 
                 // Добавляем подсказку о возможности запуска с консолью
-                ToolTip toolTip = new ToolTip();
                 toolTip.SetToolTip(btnLaunch, "Зажмите Shift для запуска с консолью");
             }
             else
@@ -744,7 +746,8 @@ namespace SelriRen
             int ram = trackBarRAM.Value;
             lblRAMValue.Text = $"{ram} GB";
             
-            // Обновляем настройки
+            // Обновляем настройки, если они загружены
+            if (_settings == null) return;
             _settings.MaxMemory = ram * 1024;
         }
         
@@ -779,7 +782,9 @@ namespace SelriRen
         private void txtMainUsername_TextChanged(object sender, EventArgs e)
         {
             // Assigning the text from settings at startup also raises this handler;
-            // _minecraftManager may still be null then, hence the null-conditional call.
+            // _minecraftManager may still be null then, hence the null-conditional call. Before
+            // settings have loaded, or after loading failed, there is nothing to store the name in.
+            if (_settings == null) return;
             _settings.OfflineUsername = txtMainUsername.Text;
             _minecraftManager?.SetOfflineSession(txtMainUsername.Text);
         }

@@ -50,6 +50,7 @@ namespace SelriRen.Tests
         public void NicknameBoxClearsAndRestoresThePlaceholderAndKeepsTheTypedName()
         {
             Assert.Contains("txtMainUsername: focused '', left 'Player', typed 'Steve', OfflineUsername Steve", _output);
+            Assert.Contains("txtMainUsername: typed 'Alex' after the settings failed to load", _output);
         }
 
         [Fact]
@@ -128,6 +129,18 @@ namespace SelriRen.Tests
                 Click("btnMinimize");
                 Pump(() => form.WindowState == FormWindowState.Minimized, 5000);
                 Console.WriteLine($"btnMinimize: {form.WindowState}");
+            }
+
+            File.WriteAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SelriRen", "settings.json"), "{");
+            Answer("{ENTER}");
+            using (var form = new MainForm())
+            {
+                form.Show();
+                Control nickname = form.Controls.Find("txtMainUsername", true)[0];
+                Pump(() => form.Controls.Find("lblStatus", true)[0].Text == "Ошибка при загрузке настроек", 30000);
+                nickname.Focus();
+                SendKeys.SendWait("Alex");
+                Console.WriteLine($"txtMainUsername: typed '{nickname.Text}' after the settings failed to load");
             }
         }
 

@@ -125,6 +125,7 @@ namespace SelriRen
                 // Проверяем хеш после скачивания
                 if (!await CheckModHashAsync(modPath, mod.Hash))
                 {
+                    File.Delete(modPath);
                     throw new Exception($"Хеш скачанного мода {mod.Name} не совпадает с ожидаемым");
                 }
             }
@@ -168,6 +169,7 @@ namespace SelriRen
                 // Удаляем устаревшие моды в первую очередь
                 progress?.Report(("Удаление устаревших модов...", 2, modList.Count + 2));
                 var filesToDelete = localMods.Keys.Where(fileName => !serverMods.ContainsKey(fileName)).ToList();
+                var failedMods = new List<string>();
                 
                 foreach (var fileName in filesToDelete)
                 {
@@ -180,6 +182,7 @@ namespace SelriRen
                     catch (Exception ex)
                     {
                         Console.WriteLine($"Ошибка при удалении мода {fileName}: {ex.Message}");
+                        failedMods.Add(fileName);
                     }
                 }
 
@@ -213,8 +216,14 @@ namespace SelriRen
                         catch (Exception ex)
                         {
                             progress?.Report(($"Ошибка загрузки мода {mod.Name}: {ex.Message}", i + 3, modList.Count + 2));
+                            failedMods.Add(mod.FileName);
                         }
                     }
+                }
+
+                if (failedMods.Count > 0)
+                {
+                    throw new Exception($"Не удалось обновить моды: {string.Join(", ", failedMods)}");
                 }
 
                 progress?.Report(("Все моды синхронизированы", modList.Count + 2, modList.Count + 2));
@@ -312,6 +321,7 @@ namespace SelriRen
                     }
                     
                     // Затем выполняем распаковку с перезаписью
+                    var failedFiles = new List<string>();
                     using (ZipArchive archive = ZipFile.OpenRead(tempZipPath))
                     {
                         foreach (var fileToExtract in fileNamesToOverwrite)
@@ -327,9 +337,15 @@ namespace SelriRen
                                 catch (Exception ex)
                                 {
                                     Console.WriteLine($"Ошибка при распаковке файла {fileToExtract.zipEntryName}: {ex.Message}");
+                                    failedFiles.Add(fileToExtract.zipEntryName);
                                 }
                             }
                         }
+                    }
+
+                    if (failedFiles.Count > 0)
+                    {
+                        throw new Exception($"Не удалось распаковать файлы: {string.Join(", ", failedFiles)}");
                     }
                 }
                 

@@ -44,17 +44,27 @@ namespace SelriRen.Tests
         }
 
         [Fact]
-        public async Task BadDownloadIsReportedAndZipEntriesOutsideTheGameFolderAreSkipped()
+        public async Task BadDownloadFailsTheSyncAfterTheOtherModsAreDone()
         {
             byte[] good = Encoding.UTF8.GetBytes("good");
             _server.ServeMods(("corrupt", Encoding.UTF8.GetBytes("corrupt"), Encoding.UTF8.GetBytes("expected")), ("good", good, good));
-            _server.ServeMoreZip("../escaped.txt", "inside.txt");
             var progress = new ProgressLog();
 
-            await new ModManager(_settings).UpdateModsAsync(progress);
+            var error = await Assert.ThrowsAnyAsync<Exception>(() => new ModManager(_settings).UpdateModsAsync(progress));
 
+            Assert.Contains("corrupt.jar", error.Message);
             Assert.Contains(progress.Statuses, status => status.StartsWith("Ошибка загрузки мода corrupt"));
+            Assert.DoesNotContain("Все моды синхронизированы", progress.Statuses);
             Assert.Equal(good, File.ReadAllBytes(Mod("good.jar")));
+        }
+
+        [Fact]
+        public async Task ZipEntriesOutsideTheGameFolderAreSkipped()
+        {
+            _server.ServeMoreZip("../escaped.txt", "inside.txt");
+
+            await new ModManager(_settings).DownloadAndExtractAdditionalFilesAsync();
+
             Assert.False(File.Exists(Path.Combine(AppData, "escaped.txt")));
             Assert.True(File.Exists(Path.Combine(_settings.MinecraftPath, "inside.txt")));
         }

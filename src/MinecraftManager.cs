@@ -97,19 +97,25 @@ namespace SelriRen
                     forgeAdUrlField.SetValue(null, "about:blank");
 
                     // Создаём обработчики прогресса
+                    Progress<InstallerProgressChangedEventArgs> fileProgress = null;
+                    Progress<ByteProgress> byteProgress = null;
                     if (progress != null)
                     {
-                        var fileProgress = new Progress<InstallerProgressChangedEventArgs>(e =>
+                        fileProgress = new Progress<InstallerProgressChangedEventArgs>(e =>
                         {
                             progress.Report(($"Загрузка: {e.Name}", 30));
                         });
-                        var byteProgress = new Progress<ByteProgress>(e =>
+                        byteProgress = new Progress<ByteProgress>(e =>
                         {
                             progress.Report(($"Загрузка: {e.ToRatio() * 100:F1}%", (int)(e.ToRatio() * 100)));
                         });
                     }
 
-                    await forgeInstaller.Install(_settings.MinecraftVersion, _settings.ForgeVersion);
+                    await forgeInstaller.Install(_settings.MinecraftVersion, _settings.ForgeVersion, new ForgeInstallOptions
+                    {
+                        FileProgress = fileProgress,
+                        ByteProgress = byteProgress
+                    });
 
                     progress?.Report(("Forge успешно установлен", 100));
                 }
@@ -276,8 +282,9 @@ namespace SelriRen
                     process.StartInfo.UseShellExecute = false;
                     process.StartInfo.CreateNoWindow = true;
 
-                    // Добавляем флаги для скрытия консольных сообщений
-                    string args = process.StartInfo.Arguments;
+                    // Добавляем флаги для скрытия консольных сообщений (это параметры JVM, поэтому они
+                    // ставятся перед главным классом и аргументами игры)
+                    string args = "";
                     args += " -Dorg.lwjgl.util.Debug=false"; // Отключает отладочные сообщения LWJGL
                     args += " -Dorg.lwjgl.util.DebugLoader=false"; // Отключает отладку загрузчика LWJGL
                     args += " -Dorg.lwjgl.opengl.Display.allowSoftwareOpenGL=true"; // Скрывает некоторые предупреждения OpenGL
@@ -288,7 +295,7 @@ namespace SelriRen
 
                     // Заменяем java.exe на javaw.exe, чтобы процесс не привязывался к консоли
                     process.StartInfo.FileName = process.StartInfo.FileName.Replace("java.exe", "javaw.exe");
-                    process.StartInfo.Arguments = args;
+                    process.StartInfo.Arguments = args.TrimStart() + " " + process.StartInfo.Arguments;
                 }
 
                 process.Start();

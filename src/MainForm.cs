@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using CmlLib.Core;
 using CmlLib.Core.ProcessBuilder;
 using System.Drawing;
-using SelriRen;
 
 namespace SelriRen
 {
@@ -516,9 +515,9 @@ namespace SelriRen
             try
             {
                 DisableControls();
-                IProgress<(string status, int progress)> progress = new Progress<(string status, int progress)>(status => 
+                IProgress<(string status, int progress)> progress = new Progress<(string status, int progress)>(data => 
                 {
-                    SetStatus(status.status, status.progress);
+                    SetStatus(data.status, data.progress);
                 });
                 
                 // Сохраняем настройки
@@ -530,12 +529,12 @@ namespace SelriRen
                 try
                 {
                     // Используем только необходимую Progress<T> - ModsProgress
-                    IProgress<(string status, int current, int total)> modsProgress = new Progress<(string status, int current, int total)>(status => 
+                    IProgress<(string status, int current, int total)> modsProgress = new Progress<(string status, int current, int total)>(data => 
                     {
                         // Mod sync fills only the first half of the bar: 3 of 6 mods gives 3/6*50
                         // = 25. A zero total reports 0 rather than dividing by zero.
-                        int progressValue = status.total == 0 ? 0 : (int)((float)status.current / status.total * 50);
-                        SetStatus("Синхронизация модов: " + status.status, progressValue);
+                        int progressValue = data.total == 0 ? 0 : (int)((float)data.current / data.total * 50);
+                        SetStatus("Синхронизация модов: " + data.status, progressValue);
                     });
                     
                     await _modManager.UpdateModsAsync(modsProgress);
@@ -548,12 +547,12 @@ namespace SelriRen
                 }
                 
                 // Запускаем Minecraft
-                IProgress<(string status, int progress)> mcProgress = new Progress<(string status, int progress)>(status => 
+                IProgress<(string status, int progress)> mcProgress = new Progress<(string status, int progress)>(data => 
                 {
                     // Launch progress takes the second half: a reported 40 shows as 50 + 40/2 =
                     // 70, so the bar never goes back below the mod-sync part.
-                    int progressValue = 50 + (status.progress / 2);
-                    SetStatus(status.status, progressValue);
+                    int progressValue = 50 + (data.progress / 2);
+                    SetStatus(data.status, progressValue);
                 });
                 
                 bool launched = await _minecraftManager.LaunchMinecraftAsync(mcProgress, showConsole);

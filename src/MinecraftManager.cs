@@ -37,7 +37,7 @@ namespace SelriRen
             _launcher = new MinecraftLauncher(path);
 
             // Путь к локальной Java 21
-            _javaPath = Path.Combine(_settings.MinecraftPath, "Java", "jdk-21.0.6+7-jre", "bin", "java.exe");
+            _javaPath = Path.Combine(_settings.JavaPath, "jdk-21.0.6+7-jre", "bin", "java.exe");
 
             // Создаём сессию для оффлайн режима
             _session = MSession.CreateOfflineSession(_settings.OfflineUsername);
@@ -164,7 +164,7 @@ namespace SelriRen
         {
             try
             {
-                string javaDir = Path.Combine(_settings.MinecraftPath, "Java");
+                string javaDir = _settings.JavaPath;
                 string zipPath = Path.Combine(javaDir, "java21.zip");
 
                 // Создаем директорию для Java, если её нет
@@ -188,8 +188,7 @@ namespace SelriRen
                     {
                         if (entry.IsFile)
                         {
-                            string fileName = entry.Name;
-                            string fullPath = Path.Combine(javaDir, fileName);
+                            string fullPath = Path.Combine(javaDir, entry.Name);
                             if (!IsInsideFolder(javaDir, fullPath))
                             {
                                 continue;

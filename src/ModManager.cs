@@ -243,8 +243,7 @@ namespace SelriRen
             try
             {
                 // Формируем URL с параметром против кэширования
-                string originalUrl = _settings.AdditionalFilesUrl;
-                string moreUrl = AddNoCacheParameter(originalUrl);
+                string moreUrl = AddNoCacheParameter(_settings.AdditionalFilesUrl);
                 
                 progress?.Report(("Скачивание дополнительных файлов...", 0, 2));
                 

@@ -20,13 +20,15 @@ namespace SelriRen.Tests
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
+                RedirectStandardError = true,
             };
             start.EnvironmentVariables["XDG_CONFIG_HOME"] = AppData;
             using (var window = Process.Start(start))
             {
+                var errors = window.StandardError.ReadToEndAsync();
                 // An unanswered message box would keep the child open for good.
                 if (!window.WaitForExit(120000)) window.Kill();
-                Output = window.StandardOutput.ReadToEnd();
+                Output = window.StandardOutput.ReadToEnd() + errors.Result;
             }
         }
     }
@@ -90,7 +92,7 @@ namespace SelriRen.Tests
                 void Click(string name) => ((System.Windows.Forms.Button)Find(name)).PerformClick();
                 Control status = Find("lblStatus"), panel = Find("panelSettings"), nickname = Find("txtMainUsername"), slider = Find("trackBarRAM");
                 var picture = (PictureBox)Find("pictureBoxBackground");
-                Pump(() => status.Text == "Готово", 30000);
+                Pump(() => status.Text == "Готово" && Form.ActiveForm == form, 30000);
                 var settings = (LauncherSettings)typeof(MainForm).GetField("_settings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
 
                 Click("btnSettings");
@@ -137,7 +139,7 @@ namespace SelriRen.Tests
             {
                 form.Show();
                 Control nickname = form.Controls.Find("txtMainUsername", true)[0];
-                Pump(() => form.Controls.Find("lblStatus", true)[0].Text == "Ошибка при загрузке настроек", 30000);
+                Pump(() => form.Controls.Find("lblStatus", true)[0].Text == "Ошибка при загрузке настроек" && Form.ActiveForm == form, 30000);
                 nickname.Focus();
                 SendKeys.SendWait("Alex");
                 Console.WriteLine($"txtMainUsername: typed '{nickname.Text}' after the settings failed to load");
@@ -154,13 +156,17 @@ namespace SelriRen.Tests
             }
         }
 
-        // Presses the keys one by one, from a timer started before the click, so they answer the message boxes it opens.
+        // Presses the keys one by one, from a timer started before the click, so they answer the message boxes it opens:
+        // each once a new box, not the launcher or the box just answered, is the active window, as a key sent sooner goes astray.
         private static void Answer(params string[] keys)
         {
             var queue = new System.Collections.Generic.Queue<string>(keys);
             var timer = new Timer { Interval = 300 };
+            Form answered = null;
             timer.Tick += (sender, e) =>
             {
+                if (Form.ActiveForm == null || Form.ActiveForm is MainForm || Form.ActiveForm == answered) return;
+                answered = Form.ActiveForm;
                 SendKeys.Send(queue.Dequeue());
                 if (queue.Count == 0) timer.Dispose();
             };
